@@ -1,8 +1,6 @@
 using Code.DI;
-using Code.Gameplay.Boss;
 using Code.Gameplay.Player;
 using Code.Input;
-using Code.Services.SceneLoaders;
 using Cysharp.Threading.Tasks;
 using DG.Tweening;
 using DG.Tweening.Core;

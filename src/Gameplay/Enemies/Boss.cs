@@ -165,9 +165,8 @@ namespace Code.Gameplay.Enemies
             }
 
             _currentState = State.Returning;
-            // Moves only one frame's step toward spawn, then the state is immediately set back to
-            // Perching.
-            ReturnToPosition(_spawnPosition);
+            // Flies back to spawn over the next frames before perching again.
+            await ReturnToPosition(_spawnPosition);
             // The cooldown counts from the end of the dive, not its start.
             _lastDiveTime = Time.time;
             _currentState = State.Perching;
@@ -255,7 +254,7 @@ namespace Code.Gameplay.Enemies
 
             _isSweeping = false;
             _currentState = State.Returning;
-            ReturnToPosition(_spawnPosition);
+            await ReturnToPosition(_spawnPosition);
             _currentState = State.Perching;
         }
 
@@ -267,9 +266,13 @@ namespace Code.Gameplay.Enemies
                 transform.localScale.z);
         }
 
-        private void ReturnToPosition(Vector3 target)
+        private async UniTask ReturnToPosition(Vector3 target)
         {
-            transform.position = Vector3.MoveTowards(transform.position, target, 10f * Time.deltaTime);
+            while (Vector3.Distance(transform.position, target) > 0.1f)
+            {
+                transform.position = Vector3.MoveTowards(transform.position, target, 10f * Time.deltaTime);
+                await UniTask.Yield();
+            }
         }
 
         private void CheckPlayerCollision()
