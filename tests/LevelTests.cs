@@ -114,6 +114,7 @@ namespace Tests
             Play("wait 3.5");
             Assert.Equal(75, Health.CurrentHealth);
             Assert.InRange(boss.position.x, 6f, 19f);
+            Assert.Single(Output.Split("[sound] FeatherSFX")[1..]);
             Play("wait 1.5");
             Assert.Equal(new Vector3(20f, 1.5f, 0f).ToString(), boss.position.ToString());
         }
@@ -128,6 +129,16 @@ namespace Tests
             Assert.True(Lowest(boss, 3f) > 4f);
             boss.TakeDamage();
             Assert.True(Lowest(boss, 6f) < -10f);
+        }
+
+        [Fact]
+        public void EnragedBossThrowsFeathersTwiceAsOften()
+        {
+            var boss = SpawnBoss();
+            Engine.Set(boss, "_sweepPasses", 0);
+            foreach (var _ in Enumerable.Range(0, 4)) boss.TakeDamage();
+            Play("wait 3.5");
+            Assert.Equal(2, Output.Split("[sound] FeatherSFX").Length - 1);
         }
 
         private static float Lowest(Boss boss, float seconds)
