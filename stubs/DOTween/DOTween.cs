@@ -223,32 +223,16 @@ namespace DG.Tweening
             });
 
         public static Tweener DOColor(this Graphic target, Color endValue, float duration) =>
-            new(target, duration, () =>
-            {
-                var start = target.color;
-                return t => target.color = Lerp(start, endValue, t);
-            });
+            ColorTween(target, () => target.color, c => target.color = c, (start, _, t) => Lerp(start, endValue, t), duration);
 
         public static Tweener DOFade(this Graphic target, float endValue, float duration) =>
-            new(target, duration, () =>
-            {
-                var start = target.color.a;
-                return t => target.color = WithAlpha(target.color, start + (endValue - start) * t);
-            });
+            ColorTween(target, () => target.color, c => target.color = c, (start, now, t) => Fade(start, now, endValue, t), duration);
 
         public static Tweener DOColor(this SpriteRenderer target, Color endValue, float duration) =>
-            new(target, duration, () =>
-            {
-                var start = target.color;
-                return t => target.color = Lerp(start, endValue, t);
-            });
+            ColorTween(target, () => target.color, c => target.color = c, (start, _, t) => Lerp(start, endValue, t), duration);
 
         public static Tweener DOFade(this SpriteRenderer target, float endValue, float duration) =>
-            new(target, duration, () =>
-            {
-                var start = target.color.a;
-                return t => target.color = WithAlpha(target.color, start + (endValue - start) * t);
-            });
+            ColorTween(target, () => target.color, c => target.color = c, (start, now, t) => Fade(start, now, endValue, t), duration);
 
         public static Tweener DOFade(this AudioSource target, float endValue, float duration) =>
             new(target, duration, () =>
@@ -257,10 +241,19 @@ namespace DG.Tweening
                 return t => target.volume = start + (endValue - start) * t;
             });
 
+        /// <summary>at gives the colour for the start colour, the current one and the progress.</summary>
+        private static Tweener ColorTween(object target, Func<Color> get, Action<Color> set, Func<Color, Color, float, Color> at, float duration) =>
+            new(target, duration, () =>
+            {
+                var start = get();
+                return t => set(at(start, get(), t));
+            });
+
         private static Color Lerp(Color a, Color b, float t) =>
             new(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
 
-        private static Color WithAlpha(Color color, float alpha) => new(color.r, color.g, color.b, alpha);
+        /// <summary>A fade changes the alpha alone.</summary>
+        private static Color Fade(Color start, Color now, float endValue, float t) => new(now.r, now.g, now.b, start.a + (endValue - start.a) * t);
     }
 }
 
