@@ -60,7 +60,6 @@ namespace UnityEngine
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
         public Transform transform { get; }
-        public GameObject gameObject => this;
         public bool activeSelf => _active;
         public bool activeInHierarchy => _active && (transform?.parent == null || transform.parent.gameObject.activeInHierarchy);
 
@@ -109,7 +108,6 @@ namespace UnityEngine
 
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
-        public string tag => gameObject.tag;
 
         internal override bool Dead => _destroyed || gameObject._destroyed;
 
