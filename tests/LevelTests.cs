@@ -120,7 +120,18 @@ namespace Tests
         }
 
         [Fact]
-        public void BossSweepsOnlyOnceAtHalfHealth()
+        public void BossKilledDuringItsDiveStopsWhereItIs()
+        {
+            var boss = SpawnBoss();
+            Play("wait 4.1");
+            foreach (var _ in Enumerable.Range(0, 8)) boss.TakeDamage();
+            var at = boss.transform.position.ToString();
+            Play("wait 1.9");
+            Assert.Equal(at, boss.transform.position.ToString());
+        }
+
+        [Fact]
+        public void BossSweepsAtThePlayersHeightOnlyAtHalfHealthAndStopsWhenItDies()
         {
             var boss = SpawnBoss();
             boss.TakeDamage();
@@ -129,6 +140,12 @@ namespace Tests
             Assert.True(Lowest(boss, 3f) > 4f);
             boss.TakeDamage();
             Assert.True(Lowest(boss, 6f) < -10f);
+            Assert.Equal(-0.5f, boss.transform.position.y, 0.01f);
+
+            foreach (var _ in Enumerable.Range(0, 4)) boss.TakeDamage();
+            var at = boss.transform.position.ToString();
+            Play("wait 1");
+            Assert.Equal(at, boss.transform.position.ToString());
         }
 
         [Fact]
@@ -184,12 +201,14 @@ namespace Tests
             Assert.True(boss.enabled);
             boss.TakeDamage();
             Assert.False(boss.enabled);
+            boss.TakeDamage();
             Play("wait 1.9");
             Assert.True(boss);
             Assert.Null(Named("WinScreen"));
             Play("wait 0.12");
             Assert.False(boss);
-            Assert.Contains("[sound] WinSFX", Output);
+            Assert.Single(Output.Split("[sound] BossDeathSFX")[1..]);
+            Assert.Single(Output.Split("[sound] WinSFX")[1..]);
             Assert.NotNull(Named("WinScreen"));
             Play("press <Keyboard>/d", "wait 0.3");
             Assert.Equal(5f, Player.position.x);

@@ -88,6 +88,12 @@ namespace UnityEngine
 
         public void Play() => PlayOneShot(clip);
 
+        /// <summary>Plays on a source of its own at that point, so the sound outlives the caller.</summary>
+        public static void PlayClipAtPoint(AudioClip clip, Vector3 position)
+        {
+            if (clip) Console.WriteLine($"[sound] {clip.name}");
+        }
+
         public void Stop()
         {
         }

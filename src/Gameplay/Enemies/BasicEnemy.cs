@@ -103,8 +103,8 @@ namespace Code.Gameplay.Enemies
 
         private void Die()
         {
-            // Plays on this object's AudioSource, which is destroyed on the next line.
-            _audioSource.PlayOneShot(_deathClip);
+            // Plays at this spot rather than on this object's AudioSource, which goes with the object.
+            AudioSource.PlayClipAtPoint(_deathClip, transform.position);
             Destroy(gameObject);
         }
     }

@@ -134,7 +134,7 @@ namespace Code.Gameplay.Enemies
             var startPos = transform.position;
             var flyUpPos = new Vector3(startPos.x, startPos.y + _flyUpHeight, startPos.z);
         
-            while (Vector3.Distance(transform.position, flyUpPos) > 0.1f)
+            while (enabled && Vector3.Distance(transform.position, flyUpPos) > 0.1f)
             {
                 transform.position = Vector3.MoveTowards(transform.position, flyUpPos, _flyUpSpeed * Time.deltaTime);
                 await UniTask.Yield();
@@ -149,7 +149,7 @@ namespace Code.Gameplay.Enemies
                 // height.
                 var diveTarget = new Vector3(_player.position.x, startPos.y, startPos.z);
 
-                while (Vector3.Distance(transform.position, diveTarget) > 0.1f)
+                while (enabled && Vector3.Distance(transform.position, diveTarget) > 0.1f)
                 {
                     transform.position = Vector3.MoveTowards(transform.position, diveTarget, _diveSpeed * Time.deltaTime);
                     await UniTask.Yield();
@@ -233,9 +233,9 @@ namespace Code.Gameplay.Enemies
             {
                 // Each pass runs right to the bound, then left to the other bound, so the boss
                 // ends at the left edge.
-                while (transform.position.x < rightBound.x)
+                while (enabled && transform.position.x < rightBound.x)
                 {
-                    transform.position += Vector3.right * (_sweepSpeed * Time.deltaTime);
+                    transform.position = Vector3.MoveTowards(transform.position, rightBound, _sweepSpeed * Time.deltaTime);
                     LookAtDirection(true);
                     // Damage is checked every frame within range, so the player can be hit on many
                     // frames in a row.
@@ -243,9 +243,9 @@ namespace Code.Gameplay.Enemies
                     await UniTask.Yield();
                 }
 
-                while (transform.position.x > leftBound.x)
+                while (enabled && transform.position.x > leftBound.x)
                 {
-                    transform.position += Vector3.left * (_sweepSpeed * Time.deltaTime);
+                    transform.position = Vector3.MoveTowards(transform.position, leftBound, _sweepSpeed * Time.deltaTime);
                     LookAtDirection(false);
                     CheckPlayerCollision();
                     await UniTask.Yield();
@@ -268,7 +268,7 @@ namespace Code.Gameplay.Enemies
 
         private async UniTask ReturnToPosition(Vector3 target)
         {
-            while (Vector3.Distance(transform.position, target) > 0.1f)
+            while (enabled && Vector3.Distance(transform.position, target) > 0.1f)
             {
                 transform.position = Vector3.MoveTowards(transform.position, target, 10f * Time.deltaTime);
                 await UniTask.Yield();
@@ -286,6 +286,9 @@ namespace Code.Gameplay.Enemies
 
         public void TakeDamage()
         {
+            // Hits during the death fade are ignored, so Die runs once.
+            if (_currentHealth <= 0) return;
+
             // Each hit removes a fixed 25 by default, so 200 health takes 8 hits.
             _currentHealth -= _damagePerHit;
 
@@ -327,7 +330,8 @@ namespace Code.Gameplay.Enemies
                 _audioSource.PlayOneShot(_deathSFX);
             }
 
-            // Disabling stops Update, so no new attacks start during the death fade.
+            // Disabling stops Update and ends a running attack, so nothing attacks during the death
+            // fade.
             enabled = false;
             
             if (_spriteRenderer)
